@@ -119,7 +119,7 @@ namespace GerberAndExcellon
             {
                 if (line == "M71")
                 {
-                    measuringmode = MeasuringMode.Centimeters;
+                    measuringmode = MeasuringMode.Milimeters;
                     continue;
                 }
                 if (line == "M72")
@@ -203,7 +203,7 @@ namespace GerberAndExcellon
                                             return false;
                                     }
                                     break;
-                                case MeasuringMode.Centimeters:
+                                case MeasuringMode.Milimeters:
                                     switch (len)
                                     {
                                         case 6: drillformat = DrillFormat.Milimeters_4_2; postScale = 100.0; break;

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 
 using ClipperLib;
@@ -10,6 +12,37 @@ namespace GerbEx.Tests
 {
     public class GerbExTests
     {
+        [Fact]
+        public void StartReportsTheSamplesAndRefusesBadArguments()
+        {
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples");
+            string gbr = Path.Combine(dir, "board.gbr"), drl = Path.Combine(dir, "board.drl");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            int[] rc;
+            try
+            {
+                rc = new[] {
+                    Program.Main(new[] { gbr, drl, "0.1" }),
+                    Program.Main(new[] { gbr, drl, "0" }),
+                    Program.Main(new[] { Path.Combine(dir, "none.gbr"), drl, "0.1" }) };
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(new[] { 0, 1, 1 }, rc);
+            string text = output.ToString().Replace("\r\n", "\n");
+            Assert.Contains("D-code number 11 is Circle, outside diameter 0.06, hole 0.03\n", text);
+            Assert.Contains("Elements: 8\nBounds: 0, 0, 1, 0.8 Inches\n", text);
+            Assert.Contains("Tool 0.03 Inches, 3 holes:\n  hole 1: 0.2, 0.2\n  hole 2: 0.8, 0.2\n  hole 0: 0.8, 0.4\n  Route 0.8\n", text);
+            Assert.Contains("Tool 0.04 Inches, 2 holes:\n", text);
+            Assert.Contains("Scan lines:\n  0.1: 0 -> 1\n  0.2: 1 -> 0\n", text);
+            Assert.Contains("  0.8: 1 -> 0\n8 scan lines\nUsage: GerbEx", text);
+            Assert.Contains("Failed to read file", text);
+        }
+
         [Fact]
         public void DrillHolesGroupByDiameterThenByTool()
         {

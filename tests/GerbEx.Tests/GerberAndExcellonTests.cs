@@ -88,6 +88,15 @@ namespace GerbEx.Tests
             Assert.Equal(new double[] { -1, -1.5, 0.5 }, excellon.hole.ConvertAll(h => h.pos.X));
         }
 
+        [Fact]
+        public void ExcellonM71ReadsMilimeters()
+        {
+            Excellon excellon = new Excellon();
+            Assert.True(excellon.Load(Write("M48\nM71\nT1C0.8\n%\nT1\nX0025400Y0012700\nM30\n")), excellon.GetErrorStr());
+            Assert.Equal(0.8, excellon.GetTool(1).diameter.Get(MeasuringMode.Milimeters), 9);
+            Assert.Equal(1.0, excellon.hole[0].pos.x.Get(MeasuringMode.Inches), 9);
+        }
+
         [Theory]
         [InlineData("M48\nT1C0.035\n", "Unable to add tool when measuring mode is unknown")]
         [InlineData("M48\nM72\nT1C0.035\n%\nT1\nX1Y1\n", "Unable to determine drill format")]
