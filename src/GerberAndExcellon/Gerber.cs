@@ -5,8 +5,8 @@ using System.IO;
 namespace GerberAndExcellon
 {
     /// <summary>
-    /// How coordinates in the file are read. Only Absolute is accepted from the format statement;
-    /// Incremental there stops the load with an error.
+    /// How coordinates in the file are read. Only Absolute is accepted, from the format statement
+    /// or G90; Incremental there or as G91 stops the load with an error.
     /// </summary>
     public enum GerberCoordinatesType : int
     {
@@ -651,6 +651,11 @@ namespace GerberAndExcellon
         {
             GerberElement ge = new GerberElement();
 
+            if (GetAperture(apertureno) == null)
+            {
+                errorstr = "No aperture selected for drawing" + ErrorInfo();
+                return false;
+            }
             if (GetAperture(apertureno).type != GerberAperuteType.Circle)
             {
                 errorstr = "Can't draw lines/circles using different apertures than circle" + ErrorInfo();
@@ -939,7 +944,10 @@ namespace GerberAndExcellon
                                         case 74: multiquadrant = false; break;
                                         case 75: multiquadrant = true; break;
                                         case 90: coordtype = GerberCoordinatesType.Absolute; break;
-                                        case 91: coordtype = GerberCoordinatesType.Incremental; break;
+                                        case 91:
+                                            coordtype = GerberCoordinatesType.Incremental;
+                                            errorstr = "Incremental coordinates type not supported" + ErrorInfo();
+                                            return false;
 
                                         default:
                                             errorstr = "Unsupported general function code G" + number.ToString() + ErrorInfo();
@@ -1006,6 +1014,8 @@ namespace GerberAndExcellon
                                                 return false;
                                             lastxpos = xpos;
                                             lastypos = ypos;
+                                            ival = 0;
+                                            jval = 0;
                                             break;
                                             
                                         case 2:	// move operation
@@ -1053,11 +1063,11 @@ namespace GerberAndExcellon
 
                             }
 
-                            // A block ends at '*', whether it was just read or is next in line.
-                            // Characters other than the letters handled above are skipped one at a
-                            // time.
+                            // A block ends at '*', whether it was just read or is next in line, or
+                            // at the end of the line. Characters other than the letters handled
+                            // above are skipped one at a time.
                             if (incmode) { incmode = false; break; } // skip G4 for this line
-                            else if (ch == '*' || gp.CheckChar() == '*') break;
+                            else if (ch == '*' || ch == '\0' || gp.CheckChar() == '*') break;
                         }
                         break;
                 }

@@ -44,7 +44,8 @@ namespace GerbEx.Tests
         public void GerberTrailingZerosAndNegativeCoordinates()
         {
             Gerber gerber = new Gerber();
-            Assert.True(gerber.Load(Write("%FSTAX24Y24*%\n%MOMM*%\n%ADD10C,0.1*%\nD10*\nX15Y-025D03*\nM02*\n")), gerber.GetErrorStr());
+            // A block may end with its line instead of '*'.
+            Assert.True(gerber.Load(Write("%FSTAX24Y24*%\n%MOMM*%\n%ADD10C,0.1*%\nD10\nX15Y-025D03*\nM02*\n")), gerber.GetErrorStr());
             Assert.Equal(MeasuringMode.Milimeters, gerber.MeasuringMode);
             Assert.Equal(15.0, gerber.element[0].p1.X, 9);
             Assert.Equal(-2.5, gerber.element[0].p1.Y, 9);
@@ -54,6 +55,7 @@ namespace GerbEx.Tests
         [Theory]
         [InlineData("%ADD10C,0.1*%\nD10*\nX1Y1D03*\n", "M02 is not detected", "line 3: \"X1Y1D03*\"")]
         [InlineData("%ADD10C,0.1*%\nD11*\nM02*\n", "Aperture 11 doesnt exists", "line 2: \"D11*\"")]
+        [InlineData("%ADD10C,0.1*%\nX1Y1D01*\nM02*\n", "No aperture selected", "line 2: \"X1Y1D01*\"")]
         [InlineData("%FSLIX24Y24*%\nM02*\n", "Incremental coordinates", "line 1: \"%FSLIX24Y24*%\"")]
         public void GerberErrorsNameTheLine(string text, string message, string line)
         {
