@@ -69,8 +69,8 @@ namespace GerbEx
         int FindNearestPoint(ref List<PointF> points, PointF pref)
         {
             bool first=true;
-            float maxd=0;
-            int maxi=-1;
+            float mind=0;
+            int mini=-1;
 
             for(int i=0;i<points.Count;i++)
             {
@@ -78,19 +78,19 @@ namespace GerbEx
                 if (first)
                 {
                     first=false;
-                    maxd=d;
-                    maxi=i;
+                    mind=d;
+                    mini=i;
                 }
                 else
                 {
-                    if (d<maxd)
+                    if (d<mind)
                     {
-                        maxd=d;
-                        maxi=i;
+                        mind=d;
+                        mini=i;
                     }
                 }
              }
-            return (maxi);
+            return (mini);
         }
 
         public void Solve(PointF start)
