@@ -763,9 +763,9 @@ namespace GerberAndExcellon
             exposure = false;
             positionchanged = false;
 
-            // incmode marks a G04 comment, so the rest of that line is ignored. parseam marks an
+            // incomment marks a G04 comment, so the rest of that line is ignored. parseam marks an
             // AM macro body, which may span several lines until a '%' is found.
-            bool incmode = false;
+            bool incomment = false;
             bool parseam = false;
             parselinenr = 0;
 
@@ -935,7 +935,7 @@ namespace GerberAndExcellon
                                         case 3: interpolation = GerberInterpolationType.CCW; break;
                                         // G04 starts a comment. The check after the switch then
                                         // ends the whole line.
-                                        case 4: incmode = true; break;
+                                        case 4: incomment = true; break;
                                         // G54 only comes before an aperture selection. The D-code
                                         // that follows it does the actual selection.
                                         case 54: break; // aperture selection prefix
@@ -1066,7 +1066,7 @@ namespace GerberAndExcellon
                             // A block ends at '*', whether it was just read or is next in line, or
                             // at the end of the line. Characters other than the letters handled
                             // above are skipped one at a time.
-                            if (incmode) { incmode = false; break; } // skip G4 for this line
+                            if (incomment) { incomment = false; break; } // skip G4 for this line
                             else if (ch == '*' || ch == '\0' || gp.CheckChar() == '*') break;
                         }
                         break;
