@@ -192,7 +192,6 @@ namespace GerbEx
             while(rect.top>=rect.bottom)
             {
                 List<IntPoint> band=new List<IntPoint>();
-                band.Clear();
                 band.Add(new IntPoint(rect.left,rect.bottom));
                 band.Add(new IntPoint(rect.left,rect.top));
                 band.Add(new IntPoint(rect.right,rect.top));

@@ -92,7 +92,7 @@ namespace GerberAndExcellon
         }
         public bool Load(string filename)
         {
-            double tmpval = new double();
+            double tmpval;
             double toolval;
             string[] lines;
             try
@@ -222,8 +222,8 @@ namespace GerberAndExcellon
                         // postScale. Example: in Inches_2_4, X12345 gives 12345 / 10000 = 1.2345
                         // inches. A missing axis keeps its previous value, so "Y500" alone reuses
                         // the last X.
-                        if (ParseLetterValue(GetLetterValueString(line, 'X'), out tmpval)) pos.x.Set((double)(tmpval / postScale));
-                        if (ParseLetterValue(GetLetterValueString(line, 'Y'), out tmpval)) pos.y.Set((double)(tmpval / postScale));
+                        if (ParseLetterValue(GetLetterValueString(line, 'X'), out tmpval)) pos.x.Set(tmpval / postScale);
+                        if (ParseLetterValue(GetLetterValueString(line, 'Y'), out tmpval)) pos.y.Set(tmpval / postScale);
                         // The hole takes the tool selected by the last tool-change line. Before
                         // any tool change it is -1, which matches no tool.
                         AddHole(pos.x.Get(), pos.y.Get(), measuringmode, toolid);

@@ -671,7 +671,7 @@ namespace GerberAndExcellon
             {
                 // The arc's direction comes from the current interpolation mode. Multi-quadrant
                 // mode is not stored on the element.
-                ge.DefArc(apertureno, dimensionunits, lastxpos, lastypos, xpos, ypos, ival, jval, interpolation == GerberInterpolationType.CW ? true : false);
+                ge.DefArc(apertureno, dimensionunits, lastxpos, lastypos, xpos, ypos, ival, jval, interpolation == GerberInterpolationType.CW);
                 element.Add(ge);
             }
             return true;
@@ -713,10 +713,7 @@ namespace GerberAndExcellon
         /// </summary>
         private string ErrorInfo()
         {
-            string rv;
-            rv = "\r\nline " + parselinenr.ToString() + ": \"" + gp.text + "\"\r\n";
-
-            return rv;
+            return "\r\nline " + parselinenr.ToString() + ": \"" + gp.text + "\"\r\n";
         }
 
         /// <summary>
